@@ -1,0 +1,31 @@
+using Zenject;
+
+public class MainInstaller : MonoInstaller
+{
+    [Inject]
+    void Construct(
+
+        )
+    {
+
+    }
+
+    /// <summary>
+    /// Singletons are bound before factories.
+    /// </summary>
+    public override void InstallBindings()
+    {
+        InstallSingletons();
+        InstallFactories();
+    }
+        
+    private void InstallSingletons()
+    {
+        // One NameGenerator instance is shared by every consumer in this container.
+        Container.Bind<NameGenerator>().AsSingle();
+    }
+
+    private void InstallFactories()
+    {
+    }
+}
