@@ -1,6 +1,6 @@
 using Zenject;
 using UnityEngine;
-using UIManager.Settings;
+using static UIManager.Settings;
 
 /// <summary>
 /// Binds the UIManager animation settings assigned on this asset.

@@ -1,5 +1,5 @@
 using Zenject;
-using Shop.Settings;
+using static Shop.Settings;
 using UnityEngine;
 
 /// <summary>

@@ -23,6 +23,7 @@ public class MainInstaller : MonoInstaller
     {
         // One NameGenerator instance is shared by every consumer in this container.
         Container.Bind<NameGenerator>().AsSingle();
+        Container.Bind<RepairAIManager>().AsSingle();
     }
 
     private void InstallFactories()
