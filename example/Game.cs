@@ -111,7 +111,7 @@ public static class Game
         }
         var drag = Named["dragImage"];
         output.WriteLine(drag.activeSelf ? $"dragImage: {drag.GetComponent<Image>().sprite?.name} at {Position(drag)}" : "dragImage: hidden");
-        output.WriteLine($"held: {(workshop.LockUI ? workshop.SelectedPart?.Type.ToString() : "nothing")}, over valid tonk: {(workshop.OverValidTonk == null ? "none" : workshop.OverValidTonk.name)}");
+        output.WriteLine($"held: {(workshop.LockUI ? workshop.SelectedPart?.Type.ToString() : "nothing")}, over valid tonk: {(workshop.OverValidTonk == null ? "none" : workshop.OverValidTonk.gameObject.name)}");
         foreach (var name in Tonks)
         {
             var tonk = Get<Tonk>(name);
