@@ -83,9 +83,15 @@ namespace UnityEngine
             Time.Tick();
             var behaviours = Behaviours();
             foreach (var behaviour in behaviours.Where(x => x._stage == 0 && x.gameObject.activeInHierarchy))
-                Call(behaviour, "Awake", 1);
+            {
+                behaviour._stage = 1;
+                Call(behaviour, "Awake");
+            }
             foreach (var behaviour in behaviours.Where(x => x._stage == 1 && Live(x)))
-                Call(behaviour, "Start", 2);
+            {
+                behaviour._stage = 2;
+                Call(behaviour, "Start");
+            }
             var started = behaviours.Where(x => x._stage == 2).ToList();
             Phase(started, "FixedUpdate");
             Phase(started, "Update");
@@ -103,12 +109,11 @@ namespace UnityEngine
         {
             foreach (var behaviour in behaviours)
                 if (Live(behaviour))
-                    Call(behaviour, method, 2);
+                    Call(behaviour, method);
         }
 
-        private static void Call(MonoBehaviour behaviour, string method, int stage)
+        private static void Call(MonoBehaviour behaviour, string method)
         {
-            behaviour._stage = stage;
             var key = (behaviour.GetType(), method);
             if (!Methods.TryGetValue(key, out var info))
                 Methods[key] = info = key.Item1.GetMethod(method,
