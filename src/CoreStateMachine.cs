@@ -85,12 +85,12 @@ public class CoreStateMachine : MonoBehaviour
     }
     /// <summary>
     /// Rebuilds both lists from the children currently under each parent, so a tonk only counts
-    /// while it is parented there.
+    /// while it is parented there and not ToDie.
     /// </summary>
     public void UpdateTonkLists()
     {
-        FriendlyTonks = _friendlyTonksParent.GetComponentsInChildren<Tonk>().ToList();
-        EnemyTonks = _enemyTonksParent.GetComponentsInChildren<Tonk>().ToList();
+        FriendlyTonks = _friendlyTonksParent.GetComponentsInChildren<Tonk>().Where(x => !x.ToDie).ToList();
+        EnemyTonks = _enemyTonksParent.GetComponentsInChildren<Tonk>().Where(x => !x.ToDie).ToList();
     }
 
     private void Awake()
@@ -539,7 +539,7 @@ public class CoreStateMachine : MonoBehaviour
             
 
             // Destroy takes effect at the end of the frame, so destroyed tonks can still be found
-            // as children and listed here within the same frame.
+            // as children within the same frame; UpdateTonkLists leaves them out as ToDie.
             _manager.UpdateTonkLists();
         }
         

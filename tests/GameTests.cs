@@ -109,6 +109,7 @@ public class GameTests
         }
         Assert.Equal(CoreStates.Workshop, Machine.CurrentState);
         Assert.True(Game.Named[Game.Tonks.Single(x => Tonk(x) == null) + "Bar"] == null);
+        Assert.DoesNotContain(Machine.FriendlyTonks.Concat(Machine.EnemyTonks), x => x == null);
     }
 
     [Fact]
