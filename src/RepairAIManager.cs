@@ -20,7 +20,7 @@ public class RepairAIManager
         foreach (var tonk in _coreStateMachine.EnemyTonks)
         {
             List<Part> hitParts = tonk.Parts.FindAll(x => x.IsHit);
-            if (tonk.ToDie || hitParts.Count == 0)
+            if (hitParts.Count == 0)
                 continue;
 
             Part part = hitParts[Random.Range(0, hitParts.Count)];
