@@ -400,6 +400,7 @@ public class CoreStateMachine : MonoBehaviour
         {
             base.OnStateExit();
             _stateMachine._uiManager.SetWorkshopVisibility(false, false);
+            _pewPewButton.onClick.RemoveListener(OnPewPewButtonClick);
         }
 
         [Serializable]
