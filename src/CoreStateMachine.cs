@@ -682,7 +682,7 @@ public class CoreStateMachine : MonoBehaviour
 
         void Reload()
         {
-            SceneManager.LoadScene(("TonkWarsUI"));
+            SceneManager.LoadScene("TonkWarsUI");
         }
         
         public override void ToMainMenuState(params object[] arguments)
