@@ -158,7 +158,7 @@ public class ShopItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     public void Initialize()
     {
         _image.raycastTarget = true;
-        _image.color = new Color(1f, 1f,1f, 1f);
+        _image.color = Color.white;
         IsBought = false;
     }
 }

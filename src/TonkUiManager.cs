@@ -17,7 +17,7 @@ public class TonkUiManager : MonoBehaviour
 
     public void MakeOpaque()
     {
-        _spriteRenderer.color = new Color(1f, 1f, 1f, 1f);
+        _spriteRenderer.color = Color.white;
     }
 
     public void MakeTransparent()

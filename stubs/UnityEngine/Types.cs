@@ -29,6 +29,8 @@ namespace UnityEngine
             this.b = b;
             this.a = a;
         }
+
+        public static Color white => new Color(1, 1, 1, 1);
     }
 
     public class Sprite : Object
@@ -37,7 +39,7 @@ namespace UnityEngine
 
     public class SpriteRenderer : Behaviour
     {
-        public Color color = new Color(1, 1, 1, 1);
+        public Color color = Color.white;
     }
 
     public class CanvasGroup : Behaviour

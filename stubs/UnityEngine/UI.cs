@@ -51,7 +51,7 @@ namespace UnityEngine.UI
     public class Image : MonoBehaviour
     {
         public Sprite sprite;
-        public Color color = new Color(1, 1, 1, 1);
+        public Color color = Color.white;
         public bool raycastTarget = true;
     }
 
