@@ -154,7 +154,7 @@ public static class Game
         var sceneContext = Make("sceneContext").AddComponent<SceneContext>();
         Container = sceneContext.Container;
 
-        var parts = ((PartType[])Enum.GetValues(typeof(PartType)))
+        var parts = Enum.GetValues<PartType>()
             .Select(x => new PartData { Type = x, Icon = new Sprite { name = x + "Icon" } }).ToList();
         var core = ScriptableObject.CreateInstance<CoreSettingsInstaller>();
         core.Core = new CoreStateMachine.Settings();
